@@ -120,7 +120,7 @@ namespace Agent.DL
         public bool isDBFFileExists(string filename)
         {
             // Plain folder-plus-name join; the caller supplies the extension.
-            string file = string.Format("{0}\\{1}", _dbfExportFolder, filename);
+            string file = System.IO.Path.Combine(_dbfExportFolder, filename);
             return System.IO.File.Exists(file);
         }
 
@@ -131,13 +131,13 @@ namespace Agent.DL
         public bool dropDBFFiles(string filename)
         {
             bool bResult = false;
-            string file = string.Format("{0}\\{1}.DBF", _dbfExportFolder, filename);
+            string file = System.IO.Path.Combine(_dbfExportFolder, filename + ".DBF");
             try
             {
                 if (System.IO.File.Exists(file))
                     System.IO.File.Delete(file);
 
-                file = string.Format("{0}\\{1}.CDX", _dbfExportFolder, filename);
+                file = System.IO.Path.Combine(_dbfExportFolder, filename + ".CDX");
                 if (System.IO.File.Exists(file))
                     System.IO.File.Delete(file);
 
