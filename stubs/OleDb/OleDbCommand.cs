@@ -73,25 +73,17 @@ namespace System.Data.OleDb
             int position = 0;
             sql = placeholder.Replace(sql, m => m.Value == "?" ? "@p" + (++position) : m.Value);
 
-            SqliteConnection file = connection.OpenTable(table.Groups[1].Value, createTable.IsMatch(sql));
-            SqliteCommand command = file.CreateCommand();
-            command.CommandText = sql;
-            try
+            var command = new SqliteCommand(sql);
+            for (int i = 0; i < Parameters.Items.Count; i++)
             {
-                for (int i = 0; i < Parameters.Items.Count; i++)
-                {
-                    OleDbParameter parameter = Parameters.Items[i];
-                    // As with OLE DB, a parameter that was never given a value fails the command.
-                    if (parameter.Value == null)
-                        throw new InvalidOperationException(string.Format("Parameter {0} has no default value.", parameter.ParameterName));
-                    command.Parameters.AddWithValue("@p" + (i + 1), parameter.Value);
-                }
+                OleDbParameter parameter = Parameters.Items[i];
+                // As with OLE DB, a parameter that was never given a value fails the command.
+                if (parameter.Value == null)
+                    throw new InvalidOperationException(string.Format("Parameter {0} has no default value.", parameter.ParameterName));
+                command.Parameters.AddWithValue("@p" + (i + 1), parameter.Value);
             }
-            catch
-            {
-                file.Dispose();
-                throw;
-            }
+            // The table's file is opened last, so a command that fails above leaves nothing open.
+            command.Connection = connection.OpenTable(table.Groups[1].Value, createTable.IsMatch(sql));
             return command;
         }
     }
