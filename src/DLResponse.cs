@@ -1,8 +1,8 @@
 namespace Agent.DL
 {
     /// <summary>
-    /// Result of a data-layer call; every path shown returns the default, ReturnCode 0 with an
-    /// empty message.
+    /// Result of a data-layer call: ReturnCode 0 with an empty message, unless ScriptStore.Save
+    /// failed to write a script (ReturnCode 1 and the last error).
     /// </summary>
     public class DLResponse
     {

@@ -62,7 +62,7 @@ LEN(AUSTR)>1 AND LEN(APNCODE)>1 AND (AUSTR = ? OR APNCODE = ?) ";
                 // A null barcode becomes an empty string, which the length filter keeps from
                 // matching anything.
                 cmdInsert.Parameters.AddWithValue("@apncode", (object)Toolkit.Trim(script.Barcode) ?? string.Empty);
-                OleDbDataReader oleDbDataReader = cmdInsert.ExecuteReader();
+                using OleDbDataReader oleDbDataReader = cmdInsert.ExecuteReader();
 
                 while (oleDbDataReader.Read())
                 {

@@ -33,9 +33,9 @@ namespace Agent.DL
                 string sql = @"SELECT SCRIPT_NUM FROM SCRIPT_TRACKING WHERE SCRIPT_STATUS <> 'Z' ";
 
                 cmdInsert.CommandText = sql;
-                // An exception while reading skips the Close below, leaving the reader open on the
-                // shared connection.
-                OleDbDataReader oleDbDataReader = cmdInsert.ExecuteReader();
+                // Disposed at the end of the try even when a read throws, so the reader never stays
+                // open on the shared connection.
+                using OleDbDataReader oleDbDataReader = cmdInsert.ExecuteReader();
 
                 while (oleDbDataReader.Read())
                 {

@@ -150,6 +150,7 @@ AUSTR=?, BARCODE=?, SRXDATE=? WHERE SRXNO=?";
 
             var privateDrugStore = new PrivateDrugStore(_connectionString, _dbfExportFolder);
             _resetProgressbar(scripts.Count());
+            var response = new DLResponse();
 
             foreach (Script f in scripts)
             {
@@ -174,7 +175,7 @@ AUSTR=?, BARCODE=?, SRXDATE=? WHERE SRXNO=?";
                     // DateDispensed.Value, which would throw.
                     if (!f.DateDispensed.HasValue)//can NOT find date dispensed
                     {
-                        logger.Debug("script missing dateDispensed. skip", f.ScriptNumber);
+                        logger.Debug("script missing dateDispensed. skip {0}", f.ScriptNumber);
                         continue;
                     }
                     var isNew = isNewRow(f);
@@ -192,10 +193,12 @@ AUSTR=?, BARCODE=?, SRXDATE=? WHERE SRXNO=?";
                 {
                     logger.Error(ex.Message);
                     logger.Debug(f.ToString());
+                    response.ReturnCode = 1;
+                    response.Message = ex.Message;
                 }                
             }
             privateDrugStore.Dispose();
-            return new DLResponse();
+            return response;
         }
 
         private void setValueToCmd(OleDbCommand cmd, Script f, bool isNew)
