@@ -42,8 +42,8 @@ namespace Agent.DL
                 do
                 {
                     assumed = handler;
-                    UpdateEventHandler combinedegate = (UpdateEventHandler)Delegate.Combine(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref updated, combinedegate, assumed);
+                    UpdateEventHandler combined = (UpdateEventHandler)Delegate.Combine(assumed, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref updated, combined, assumed);
                 } while (handler != assumed);
             }
             remove
@@ -54,8 +54,8 @@ namespace Agent.DL
                 do
                 {
                     assumed = handler;
-                    UpdateEventHandler removeegate = (UpdateEventHandler)Delegate.Remove(assumed, value);
-                    handler = System.Threading.Interlocked.CompareExchange(ref updated, removeegate, assumed);
+                    UpdateEventHandler removed = (UpdateEventHandler)Delegate.Remove(assumed, value);
+                    handler = System.Threading.Interlocked.CompareExchange(ref updated, removed, assumed);
                 } while (handler != assumed);
             }
         }
