@@ -34,7 +34,7 @@ namespace Agent.DL
         /// Returns the first DRUG row whose AUSTR or APNCODE matches, or null when nothing matches,
         /// inputs are unusable, or the query fails.
         /// </summary>
-        public Agent.Models.PPPDrug FindDrug(Agent.Models.Script script)
+        public PPPDrug FindDrug(Script script)
         {
             logger.Debug("enter  PPPDrugStore.FindDrug");
             PPPDrug drug = null;
@@ -58,10 +58,10 @@ LEN(AUSTR)>1 AND LEN(APNCODE)>1 AND (AUSTR = ? OR APNCODE = ?) ";
                 // Parameters are positional with OLE DB: the order they are added must follow the
                 // order of the ? marks, and their names are ignored.
                 cmdInsert.Parameters.Clear();
-                cmdInsert.Parameters.AddWithValue("@austr", (object)Toolkit.Trim(script.AUSTR) ?? string.Empty);
+                cmdInsert.Parameters.AddWithValue("@austr", Toolkit.Trim(script.AUSTR) ?? string.Empty);
                 // A null barcode becomes an empty string, which the length filter keeps from
                 // matching anything.
-                cmdInsert.Parameters.AddWithValue("@apncode", (object)Toolkit.Trim(script.Barcode) ?? string.Empty);
+                cmdInsert.Parameters.AddWithValue("@apncode", Toolkit.Trim(script.Barcode) ?? string.Empty);
                 using OleDbDataReader oleDbDataReader = cmdInsert.ExecuteReader();
 
                 while (oleDbDataReader.Read())

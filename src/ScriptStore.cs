@@ -13,7 +13,7 @@ namespace Agent.DL
     /// </summary>
     public class ScriptStore : ObjectStore
     {
-        private static NLog.Logger logger = LogManager.GetCurrentClassLogger();
+        private static Logger logger = LogManager.GetCurrentClassLogger();
         public ScriptStore(string connectionString, string dbfExportFolder)
             : base(connectionString, dbfExportFolder)
         {
