@@ -62,36 +62,36 @@ LEN(AUSTR)>1 AND LEN(APNCODE)>1 AND (AUSTR = ? OR APNCODE = ?) ";
                 // A null barcode becomes an empty string, which the length filter keeps from
                 // matching anything.
                 cmdInsert.Parameters.AddWithValue("@apncode", Toolkit.Trim(script.Barcode) ?? string.Empty);
-                using OleDbDataReader oleDbDataReader = cmdInsert.ExecuteReader();
+                using OleDbDataReader reader = cmdInsert.ExecuteReader();
 
-                while (oleDbDataReader.Read())
+                while (reader.Read())
                 {
                     drug = new PPPDrug();
 
-                    drug.ID = oleDbDataReader.GetInt32(0);
+                    drug.ID = reader.GetInt32(0);
 
-                    if (!oleDbDataReader.IsDBNull(1))
-                        drug.DrugCode = oleDbDataReader.GetString(1);
+                    if (!reader.IsDBNull(1))
+                        drug.DrugCode = reader.GetString(1);
                     
-                    if (!oleDbDataReader.IsDBNull(2))
-                        drug.DrugName = oleDbDataReader.GetString(2);
+                    if (!reader.IsDBNull(2))
+                        drug.DrugName = reader.GetString(2);
                     
-                    if (!oleDbDataReader.IsDBNull(3))
-                        drug.Strength = oleDbDataReader.GetString(3);
+                    if (!reader.IsDBNull(3))
+                        drug.Strength = reader.GetString(3);
                     
-                    if (!oleDbDataReader.IsDBNull(4))
-                        drug.AUSTR = oleDbDataReader.GetString(4);
+                    if (!reader.IsDBNull(4))
+                        drug.AUSTR = reader.GetString(4);
                     
-                    if (!oleDbDataReader.IsDBNull(5))
-                        drug.Barcode = oleDbDataReader.GetString(5);
+                    if (!reader.IsDBNull(5))
+                        drug.Barcode = reader.GetString(5);
 
                     // Only the first matching row is used; the order among several matches is
                     // whatever the provider returns.
                     break;
                 }
 
-                oleDbDataReader.Close();
-                oleDbDataReader.Dispose();
+                reader.Close();
+                reader.Dispose();
                 cmdInsert.Parameters.Clear();
             }
             catch (Exception ex)

@@ -35,20 +35,20 @@ namespace Agent.DL
                 cmdInsert.CommandText = sql;
                 // Disposed at the end of the try even when a read throws, so the reader never stays
                 // open on the shared connection.
-                using OleDbDataReader oleDbDataReader = cmdInsert.ExecuteReader();
+                using OleDbDataReader reader = cmdInsert.ExecuteReader();
 
-                while (oleDbDataReader.Read())
+                while (reader.Read())
                 {
                     PPPScriptTracker m = new PPPScriptTracker();
 
                     // SCRIPT_NUM must be a non-null integer column or GetInt32 throws and ends the
                     // list.
-                    m.ScriptNumber = oleDbDataReader.GetInt32(0);
+                    m.ScriptNumber = reader.GetInt32(0);
 
                     ls.Add(m);
                 }
-                oleDbDataReader.Close();
-                oleDbDataReader.Dispose();
+                reader.Close();
+                reader.Dispose();
             }
             catch (Exception ex)
             {
